@@ -133,7 +133,7 @@ namespace Shuggy
 			{
 				// Any blocked move shatters the cage into 6 pieces thrown upward with random
 				// horizontal direction.
-				if(Move(map,objects)!=UpdateAction.Allow)
+				if(Move(map,objects)!=Direction.None)
 				{
 					for(int i=0;i<6;i++)
 					{

@@ -166,8 +166,8 @@ namespace Shuggy
 		//so if you want it at (0,-100),simply pass in that value.
 		//The last boolean isn't required for start button :)
 
-		protected void DrawNewButton(ButtonFlags button, Vector2 offset, bool imgonleft,
-			BannerType type)
+		protected void DrawNewButton(ButtonFlags button, Vector2 offset, bool imgonleft = true,
+			BannerType type = BannerType.Normal)
 		{
 			int? imgid = null;
 			string text = "";
@@ -223,7 +223,7 @@ namespace Shuggy
 		/// A null imgid draws the banner and text only. The icon sits 72 px (Normal) or 128 px
 		/// (Large) to one side of centre, and the text shifts 24 px the other way.
 		/// </summary>
-		public static void DrawIconOnBanner(int? imgid, string text, Vector2 pos, bool imgonleft, BannerType type)
+		public static void DrawIconOnBanner(int? imgid, string text, Vector2 pos, bool imgonleft = true, BannerType type = BannerType.Normal)
 		{
 			batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 

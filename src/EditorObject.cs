@@ -8,6 +8,67 @@ using System.IO;
 
 namespace Shuggy
 {
+    /// <summary>
+    /// Editor side of a level object: the common header that GameObject reads (position, scale,
+    /// up direction), ids given in load order, and drawing of the object's picture.
+    /// </summary>
+    class EditorObject
+    {
+        public enum DrawType
+        {
+            Normal,
+            Selected
+        }
+
+        public static int nextid;
+
+        protected ShugTex shugtex;
+        protected Vector2 pos;
+        protected Vector2 size = Vector2.One;
+        protected Vector2? origin;
+        protected Vector2? renderOffset;
+        protected float scale = 1;
+        protected Direction up = Direction.Up;
+        int id;
+
+        public int Id { get { return id; } }
+
+        // A null reader builds a new object at the origin.
+        protected EditorObject(BinaryReader reader)
+        {
+            id = nextid++;
+            if (reader != null)
+            {
+                pos = new Vector2(reader.ReadSingle(), reader.ReadSingle());
+                scale = reader.ReadSingle();
+                up = (Direction)reader.ReadInt32();
+            }
+        }
+
+        public virtual void Init(List<EditorObject> objects)
+        {
+        }
+
+        public virtual void Save(BinaryWriter writer, List<EditorObject> objects)
+        {
+            writer.Write(pos.X);
+            writer.Write(pos.Y);
+            writer.Write(scale);
+            writer.Write((int)up);
+        }
+
+        public virtual void Draw(SpriteBatch spriteBatch, Map map, DrawType type)
+        {
+            Map.RenderArgs args = new Map.RenderArgs(spriteBatch, shugtex, pos + (renderOffset ?? Vector2.Zero), origin ?? Vector2.Zero);
+            args.scale = new Vector2(scale);
+            if (type == DrawType.Selected)
+            {
+                args.tint = Color.Red;
+            }
+            map.DrawOnMap(ref args);
+        }
+    }
+
     // An object that can be connected to another, if the associated
     // function is called in its class.
     class EditorActivator : EditorObject

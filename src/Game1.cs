@@ -300,11 +300,11 @@ namespace Shuggy
 
         private void ListChallengeLevels()
         {
-            List<LevelInfo> info = Level_QuestMap.QuestInfo;
+            LevelInfo[] info = Level_QuestMap.QuestInfo;
 
             foreach (LevelInfo t in info)
             {
-                int v = t.times[0];
+                int v = (int)t.times[0];
             }
         }
 

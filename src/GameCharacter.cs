@@ -40,6 +40,8 @@ namespace Shuggy
             Up              = 0x10,
             Down            = 0x20,
             ActionSecondary = 0x40,
+            MoveLeftJump    = Left | Jump,
+            MoveRightJump   = Right | Jump,
         }
 
         protected Flags charflags = Flags.Flip_Image;

@@ -23,7 +23,7 @@ namespace Shuggy
 	    float circleangle;
 	    float circlespeed = 0.002f;
 
-	    public GlowBlobText(Type type, Vector2 pos, string text, float scale, float angspeed, LevelData levdata) : 
+	    public GlowBlobText(Type type, Vector2 pos, string text, float scale, float angspeed, LevelData levdata = null) : 
 		    base(type, pos, text, scale, angspeed, levdata) {
             circleangle = 6.28318531f * Global.RndFloat();
 

@@ -154,9 +154,9 @@ namespace Shuggy
             Color alpha;
 
             if (forcealpha > 0)
-                alpha = new Color(255, 255, 255, forcealpha);
+                alpha = new Color(255, 255, 255, (int)forcealpha);
             else
-                alpha = new Color(255, 255, 255, (byte)(255 * blurcount));
+                alpha = new Color(255, 255, 255, (int)(byte)(255 * blurcount));
 
             batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             batch.Draw(lastframe, Vector2.Zero, alpha);

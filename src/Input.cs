@@ -131,7 +131,7 @@ namespace Shuggy
 			return true; // force the controller check in the storage
 		}
 
-		public static bool GameKeyDown(int player, GameKey key, bool edge)
+		public static bool GameKeyDown(int player, GameKey key, bool edge = false)
 		{ return GameKeyDown(player, key, edge, false); }
 
 		public static bool GameKeyDown(int player, GameKey key, bool edge, bool on_first_menu)
@@ -142,7 +142,7 @@ namespace Shuggy
 			return !edge || !GameKeyDown(player, false, key, on_first_menu);
 		}
 
-		public static bool GameKeyUp(int player, GameKey key, bool edge)
+		public static bool GameKeyUp(int player, GameKey key, bool edge = true)
 		{ return GameKeyUp(player, key, edge, false); }
 
 
@@ -341,7 +341,7 @@ namespace Shuggy
 		}
 
 
-		public static Direction MenuDirn(bool on_first_menu, int player, bool edge)
+		public static Direction MenuDirn(bool on_first_menu, int player, bool edge = true)
 		{
 			if(GameKeyDown(player, GameKey.MenuUp, edge, on_first_menu))
 				return Direction.Up;

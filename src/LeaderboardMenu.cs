@@ -35,7 +35,7 @@ namespace Shuggy
         int dottick;
 
         //---------------------------------------------------------------------
-        public LeaderboardMenu(Type type, int level, string levelname)
+        public LeaderboardMenu(Type type, int level, string levelname = null)
         {
             this.type = type;
             this.level = level;

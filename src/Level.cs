@@ -186,7 +186,7 @@ namespace Shuggy
 			Global.soundman.PlayMusic("Shuggy_Outdoors");
 		}
 
-		protected void LinkBlockPlatform(GameObjects objectstore, int blockid, int[] switchids)
+		protected void LinkBlockPlatform(GameObjects objectstore, int blockid, params int[] switchids)
 		{
 			// The idmap indices are only valid until the objects list next changes, so this should
 			// run right after GetObjectsClass. The four switches are wired in the order up, down,

@@ -216,7 +216,7 @@ namespace Shuggy
             return Math.Abs(position - targetpos) < 1;
         }
 
-        public void Draw(TimeSpan? challengetime)
+        public void Draw(TimeSpan? challengetime = null)
         {
             Vector2 basepos = new Vector2(Global.screenWidth/2, position);
 

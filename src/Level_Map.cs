@@ -97,7 +97,7 @@ namespace Shuggy
 			return list;
 		}
 
-		protected static LevelInfo[] LoadInfo(string basename, int levelcount, string label)
+		protected static LevelInfo[] LoadInfo(string basename, int levelcount, string label = "")
 		{
 			LevelInfo[] array = new LevelInfo[levelcount];
 			for (int i = 0; i < levelcount; i++)

@@ -43,7 +43,7 @@ namespace Shuggy
 			}
 		}
 
-		public Level_Normal(int level, Level.StartInfo info, RegFlags flags, int playernumber)
+		public Level_Normal(int level, Level.StartInfo info, RegFlags flags = RegFlags.None, int playernumber = 0)
 			: base(level, info)
 		{
 			init_level = level;

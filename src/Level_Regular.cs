@@ -167,7 +167,7 @@ namespace Shuggy
 		/// <summary>
 		/// A null list counts the key silently, with no shafts and no wobble.
 		/// </summary>
-		public void AddKey(List<GameObject> objects)
+		public void AddKey(List<GameObject> objects = null)
 		{
 			if (objects != null)
 			{
@@ -219,6 +219,7 @@ namespace Shuggy
 			None = 0,
 			Demo = 1,
 			NoKeyWin = 2,
+			Silent = 4,
 		}
 
 		const int START_PAUSE = 20;

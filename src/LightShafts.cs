@@ -86,7 +86,7 @@ namespace Shuggy
       vertices[index + 2].Position = new Vector3(x2, y2, 0);
 
       Color color_outer = new Color(color.R, color.G, color.B, alpha_out);
-      Color color_inner = new Color(color.R, color.G, color.B, 0);
+      Color color_inner = new Color((int)color.R, color.G, color.B, 0);
       // The inner tip is partly opaque and the outer corners fully transparent, so each shaft
       // fades out with distance.
       vertices[index].Color = color_outer;

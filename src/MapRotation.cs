@@ -180,7 +180,7 @@ namespace Shuggy
         // Translate a point that is within the rotating area and update
         // the parameter passed.  Otherwise, return 0 for angle and do
         // not update the point
-        public float Rotate(ref Vector2 pos, bool render)
+        public float Rotate(ref Vector2 pos, bool render = false)
         {
             float rotateangle = this.angle;
 

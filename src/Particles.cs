@@ -165,7 +165,7 @@ namespace Shuggy
         /// Must be called after ExplodeEm or PopEm and any setters, because the buffers bake in
         /// every setting; changes made later have no effect until Create runs again.
         /// </summary>
-        public void Create(bool midcycle)
+        public void Create(bool midcycle = false)
         {
             float tanmaxspeedangle = (float)Math.Tan(maxspeedangle);
             if (midcycle)

@@ -21,6 +21,7 @@ namespace Shuggy
 		{
 			InLevel,
 			Normal,
+			InGame = InLevel,
 		}
 
 		public enum Action

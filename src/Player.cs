@@ -1595,7 +1595,7 @@ namespace Shuggy {
                     float r = Global.PLAYER_COLORS[0].R / 2 + blobno * Global.PLAYER_COLORS[0].R / 2 / blobcount;
                     float g = Global.PLAYER_COLORS[0].G / 2 + blobno * Global.PLAYER_COLORS[0].G / 2 / blobcount;
                     float b = Global.PLAYER_COLORS[0].B / 2 + blobno * Global.PLAYER_COLORS[0].B / 2 / blobcount;
-                    args.tint = new Color((byte)r, (byte)g, (byte)b, (int)BATFORM_FADE/2);   // Draw vec
+                    args.tint = new Color((byte)r, (byte)g, (byte)b, (byte)(BATFORM_FADE/2));   // Draw vec
                     for (int j = 0; j < circlecount; j++) {
                         float perc = (float)j / (float)circlecount;
                         args.pos = pos + (nextpos - pos) * perc;

@@ -102,7 +102,7 @@ namespace Shuggy
                     {
                         vector = MultiplayerMessages.MakeVectorHalfCompatible(vector, false);
                         delayMultiPlayerShow = levdata.gameFrame + 18;
-                        MultiplayerMessages.SendLaunchPowerup((GameObject)this);
+                        MultiplayerMessages.SendLaunchPowerup(this);
 
                     }
                 }
@@ -210,7 +210,7 @@ namespace Shuggy
                 enabled = false;
                 
                 if(MultiplayerService.liveMultiPlayer == true)
-                    MultiplayerMessages.SendPowerupPickedUp((GameObject)this);
+                    MultiplayerMessages.SendPowerupPickedUp(this);
 
                 // Frame values map to hit actions in Type order, 0 GemBurst through 6 Zappy.
                 if (frame == 0)

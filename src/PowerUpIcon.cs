@@ -19,6 +19,8 @@ namespace Shuggy
         int lifetime = 300;
 
         //---------------------------------------------------------------------
+        public PowerUpIcon(PowerUp.Type type) : this((int)type) { }
+
         public PowerUpIcon(int type)
         {
             image = GfxMain.Objects.powerupicons[type];

@@ -273,7 +273,7 @@ namespace Shuggy
 			return true;
 		}
 
-		public static SignedInGamer GetMySignedInToLiveGamer(int checkGamerID, bool checkAllowOnlineSessions)
+		public static SignedInGamer GetMySignedInToLiveGamer(int checkGamerID, bool checkAllowOnlineSessions = true)
 		{
 			return null;
 		}

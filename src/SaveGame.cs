@@ -52,6 +52,7 @@ namespace Shuggy
         public enum LoadError
         {
             None,
+            OK = None,
             Failed,
             Corrupted,
             NotConnected,

@@ -125,7 +125,7 @@ namespace Shuggy
                 if (timeout < 50)
                 {
                     // Integer maths: timeout 25 gives alpha 127, and timeout 0 gives fully clear.
-                    col = new Color(255, 255, 255, (byte)(255 * timeout / 50));
+                    col = new Color(255, 255, 255, (int)(byte)(255 * timeout / 50));
                 }
             }
 

@@ -86,7 +86,7 @@ namespace Shuggy
             Vector2 origin = Vector2.Zero;
             Draw(render, map, Color.White, Vector2.One, angle);
 
-            Color c = new Color(255, 255, 255, handalpha);
+            Color c = new Color(255, 255, 255, (int)handalpha);
             Vector2 renderDirn;
             float angle1;
             float angle2;

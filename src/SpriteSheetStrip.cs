@@ -55,7 +55,7 @@ namespace Shuggy
 			}
 		}
 
-		public SpriteSheetStrip(ContentManager content, SpriteSheet sheet, string [] files)
+		public SpriteSheetStrip(ContentManager content, SpriteSheet sheet, params string [] files)
 		{
 			int sz = files.Length;
 			list = new ShugTex[sz];

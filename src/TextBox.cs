@@ -79,7 +79,7 @@ namespace Shuggy
             Height = size.Y;
         }
 
-        public void Draw(SpriteBatch batch, float? highlight)
+        public void Draw(SpriteBatch batch, float? highlight = null)
         {
             if (!frame)
             {

@@ -52,7 +52,10 @@ namespace Shuggy {
             /// <summary>
             /// Adjust text position so it appears bottom-aligned
             /// </summary>
-            VerBottom = 8
+            VerBottom = 8,
+            // Other spellings the callers use
+            Left = None, Right = HorRight, XRight = HorRight, VertCentre = VerCentre, YMid = VerCentre, VertBottom = VerBottom,
+            HorAndVertCentre = HorCentre | VerCentre, HorCentreVertCentre = HorCentre | VerCentre
         }
 
         private const string TEXTFILE = @"text\Text.txt";
@@ -230,7 +233,7 @@ namespace Shuggy {
         /// <summary>
         /// Draws text
         /// </summary>
-        public static void DrawText(SpriteBatch batch, Vector2 pos, string text, Color color, float scale, float depth, DrawFlags flags, bool drop) {
+        public static void DrawText(SpriteBatch batch, Vector2 pos, string text, Color color, float scale, float depth, DrawFlags flags = DrawFlags.None, bool drop = false) {
             // Measuring is skipped when no alignment is asked for. The offsets are in scaled
             // pixels, so centring text 100 wide at scale 2 moves it left by 100.
             if (flags != DrawFlags.None) {
@@ -262,7 +265,7 @@ namespace Shuggy {
         /// <summary>
         /// Draws text in the middle of the screen around the render position
         /// </summary>
-        public static void DrawCentreText(SpriteBatch batch, Vector2 pos, string text, Color color, float scale, float depth) {
+        public static void DrawCentreText(SpriteBatch batch, Vector2 pos, string text, Color color, float scale = 1, float depth = 0) {
             string[] tokens = text.Split('\n');
             // Raises the block by half its total height so the lines straddle pos vertically. For
             // example, 3 lines with a line spacing of 20 at scale 1 start 30 pixels up.
@@ -480,7 +483,7 @@ namespace Shuggy {
         /// <summary>
         /// Breaks up a string so that all lines are below the specified distance
         /// </summary>
-        public static string LineBreak(string text, float maxwidth, bool even) {
+        public static string LineBreak(string text, float maxwidth, bool even = false) {
             string output = "";
             string[] lines = text.Split('\n');
 

@@ -221,9 +221,9 @@ namespace Shuggy
             // Triangle wave: alpha rises 0 to 255 and falls back over 128 updates. For example,
             // 300 gives 211.
             if (alphacycle < 256)           // values of 0 to 255
-                colour = new Color(255, 255, 255, (byte)alphacycle);
+                colour = new Color(255, 255, 255, (int)(byte)alphacycle);
             else                            // values of alphacycle 256 to 511, turned into 255 to 0
-                colour = new Color(255, 255, 255, (byte)(511 - alphacycle));
+                colour = new Color(255, 255, 255, (int)(byte)(511 - alphacycle));
 
             // draw start text
             if (errorbox == null)

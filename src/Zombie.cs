@@ -268,7 +268,7 @@ namespace Shuggy
 
             if (state == State.Spawning)
             {
-                Color c = new Color(255, 255, 255, (byte)soilalpha);
+                Color c = new Color(255, 255, 255, (int)(byte)soilalpha);
                 Vector2 origin = new Vector2(40, 8);
                 Vector2 renderpos = pos + renderOffset.Value;
                 Map.RenderArgs args = new Map.RenderArgs(render.masked, GfxSet3.spawnsoil[0],
