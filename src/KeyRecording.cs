@@ -40,7 +40,7 @@ namespace Shuggy {
 			if (filename == null)
 				return;
 
-            FileStream inputfile = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
+            FileStream inputfile = new FileStream(filename.Replace('\\', System.IO.Path.DirectorySeparatorChar), FileMode.Open, FileAccess.Read, FileShare.Read);
             BinaryReader input = new BinaryReader(inputfile);
 
 			// Capacity is set to the stored count, so the loop reads exactly that many pairs.

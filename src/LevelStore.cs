@@ -21,7 +21,7 @@ namespace Shuggy
             {
                 // The file is opened read-only with FileShare.Read, so other readers of the same
                 // map can still open it.
-                FileStream fileread = new FileStream(levellist[i], FileMode.Open, FileAccess.Read, FileShare.Read);
+                FileStream fileread = new FileStream(levellist[i].Replace('\\', System.IO.Path.DirectorySeparatorChar), FileMode.Open, FileAccess.Read, FileShare.Read);
                 BinaryReader binread = new BinaryReader(fileread);
 
                 // The whole file is copied into memory, so later reads never touch the disk.

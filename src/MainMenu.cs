@@ -289,7 +289,7 @@ namespace Shuggy
         {
             try
             {
-                System.Diagnostics.Process.Start("http://www.evlatec.com/gateways.htm");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.evlatec.com/gateways.htm") { UseShellExecute = true });
             }
             catch (System.Exception) {}
         }

@@ -80,7 +80,7 @@ namespace Shuggy {
         public static void Load() { 
             TextReader treader;
 
-            treader = new StreamReader(TEXTFILE);
+            treader = new StreamReader(TEXTFILE.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 
             string[] tokens;
             string str;
