@@ -2,51 +2,80 @@ using Microsoft.Xna.Framework;
 
 namespace Shuggy
 {
-    // SKELETON: declarations only, to be written for real.
+    /// <summary>
+    /// A door 1 wide and 2 high that is open while its activator (a Switch, HotZone or Valve)
+    /// keeps activating it: a Continual switch that is on, or a FiveSecond switch for a while
+    /// after release. It slides up into the ceiling as it opens and is solid until fully open.
+    /// </summary>
     class Door : Activated
     {
-        public Door(LevelReader r, LevelData l) : base(r, l) { }
-    }
+        const float OPEN_SPEED = 0.05f;
 
-    class ZappyDoor : Activated
-    {
-        public ZappyDoor(LevelReader r, LevelData l) : base(r, l) { }
-        public bool Open() { return false; }
-    }
+        /// <summary>
+        /// 0 closed to 1 fully open.
+        /// </summary>
+        protected float opening;
+        protected string opensound = "UnlockDoor";
+        protected bool slide = true;
+        bool seen;
 
-    class LavaFish : GameObject
-    {
-        public LavaFish(LevelReader r, LevelData l) : base(r, l) { }
-    }
+        public override bool Popable { get { return false; } }
 
-    class Valve : GameObject
-    {
-        public Valve(LevelReader r, LevelData l) : base(r, l) { }
-    }
+        public Door(LevelReader reader, LevelData levdata) : base(reader, levdata)
+        {
+            // Drawn behind the map, so the tiles above hide the door as it slides up.
+            ab |= Flags.Solid | Flags.BackGround;
+            texstrip = GfxMain.Objects.door;
+            NormalSize = new Vector2(1, 2);
+            startpos = pos;
+        }
 
-    class Set4Boss_Boiler : GameObject
-    {
-        public Set4Boss_Boiler(Set4Boss_Spark spark, LevelData l) : base(l) { }
-        public bool Complete() { return false; }
-    }
+        public override UpdateAction Update(Map map, GameObjects objects)
+        {
+            // An activation seen since the last update, whichever side of the activator this
+            // door is updated on.
+            bool on = seen || active;
+            seen = active = false;
 
-    class Set4Boss_Spark : GameObject
-    {
-        public Set4Boss_Spark(Vector2 pos, bool a, bool b, LevelData l) : base(l) { }
-    }
+            // It won't shut on anyone standing in the doorway.
+            if (!on && opening > 0)
+            {
+                foreach (GameObject obj in objects.all)
+                {
+                    if (obj is GameCharacter && obj.Hit(startpos, Size))
+                        on = true;
+                }
+            }
+            if (on && opening == 0)
+                Global.soundman.PlaySound(opensound, Centre);
 
-    class Explosion
-    {
-        public void Start(Vector2 pos) { }
-        public void Update(Map map) { }
-        public void Draw(Map map) { }
-    }
+            opening = MathHelper.Clamp(opening + (on ? OPEN_SPEED : -OPEN_SPEED), 0, 1);
+            if (slide)
+                pos.Y = startpos.Y - opening * Size.Y;
+            if (opening < 1)
+                ab |= Flags.Solid;
+            else
+                ab &= ~Flags.Solid;
 
-    class SmokePlume
-    {
-        public SmokePlume(Vector2 pos) { }
-        public void Increase() { }
-        public void Update(Map map) { }
-        public void Draw(Map map) { }
+            return base.Update(map, objects);
+        }
+
+        public override void PostUpdate(Map map, GameObjects objects)
+        {
+            seen |= active;
+            active = false;
+            base.PostUpdate(map, objects);
+        }
+
+        public override void Draw(RenderOpts render, Map map)
+        {
+            ShugTex tex = texstrip[frame];
+            Map.RenderArgs args = new Map.RenderArgs(render.masked, tex, pos);
+            args.scale = Size * TileInfo.SIZE / tex.Size;
+            // A door that doesn't slide fades out instead.
+            if (!slide)
+                args.tint = Color.White * (1 - opening);
+            map.DrawOnMap(ref args);
+        }
     }
 }
