@@ -302,8 +302,11 @@ namespace Shuggy
             float vol = soundvol * Math.Max(s.fade, 0);
             if (s.positional)
                 vol *= Hear(s.pos, ref pan);
-            s.instance.Volume = vol;
-            s.instance.Pan = pan;
+            // Only on a change: each setting is a call into the sound device.
+            if (s.instance.Volume != vol)
+                s.instance.Volume = vol;
+            if (s.instance.Pan != pan)
+                s.instance.Pan = pan;
         }
 
         // Loudness 0-1 at the nearest ear, and the pan seen from it; with no ear set, full.
