@@ -521,7 +521,7 @@ namespace Shuggy
 
         protected Matrix GetRotateMatrix()
         {
-            return Matrix.CreateRotationZ(Global.AngleFromDirn(Up));
+            return Matrix.CreateRotationZ(-Global.AngleFromDirn(Up));
         }
 
         /// <summary>
