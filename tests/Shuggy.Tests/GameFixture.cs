@@ -17,6 +17,9 @@ namespace Shuggy.Tests
         internal Game1 Game;
         public string SaveDir;
         static readonly FieldInfo keysField = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static);
+        // Game.Run's loop also runs the work other threads queue for the UI thread; RunOneFrame
+        // does not, and the loader thread waits on it to create graphics resources.
+        static readonly MethodInfo threadingRun = typeof(Keyboard).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
 
         public GameFixture()
         {
@@ -50,6 +53,7 @@ namespace Shuggy.Tests
             for (int i = 0; i < count; i++)
             {
                 Game.RunOneFrame();
+                threadingRun.Invoke(null, null);
             }
         }
 

@@ -30,6 +30,9 @@ namespace ContentGen
             "gfx/map/set2/edgeb:8x8 gfx/map/set2/edgebr:8x8",
             "gfx/coop/coopend_back:1280x720 gfx/coop/coopend_chars:384x512 gfx/coop/coopend_hands:384x256 gfx/coop/coopend_flash:64x64",
             "gfx/bosses/graveyard/crossglow:64x64 gfx/bosses/graveyard/ghostparticles:96x64",
+            // Loaded by LoadingScreen: the title and the trial's offer screens.
+            "gfx/titlescreen:1280x720 gfx/upsell/back:1280x720 gfx/upsell/fore:1280x720 gfx/upsell/frames0-2:768x224",
+            "gfx/upsell/overlay00-01:640x96 gfx/upsell/overlay10-11:640x96 gfx/upsell/overlay20-21:640x96 gfx/upsell/fullversion:384x128",
         };
 
         // Every region of a sheet starts at (0,0): the texture is one colour, so regions may overlap.
@@ -158,6 +161,8 @@ namespace ContentGen
             for (int i = 0; i < 14; i++)
                 xnb.Video("video/tutorial" + i.ToString("00"), 320, 240, 3000);
             xnb.Video("gateways/video", 480, 360, 5000);
+            xnb.Video("video/upsell00", 640, 360, 9000);
+            xnb.Video("video/upsell01", 640, 360, 9000);
 
             foreach (var name in Music.Split(' '))
                 xnb.Sound("music/" + name, 1000);
