@@ -62,7 +62,7 @@ namespace ContentGen
                 "clock:128x128 clock_pointer:16x64",
             ["gfx/menusheet"] =
                 // border_back and border_fore: 32 px cells (the box unit); border: 64 px cells (HelpBox).
-                "border_back:96x96 border_back_alt:1024x640 border_fore:96x96 menu_selected:512x48 topper_exit:384x96 " +
+                "border_back:96x96 border_back_alt:1024x640 border_fore:96x96 menu_selected:32x48 topper_exit:384x96 " +
                 "topper_help:384x96 topper_main:384x96 topper_pause:384x96 topper_general:384x96 " +
                 "topper_leaderboard:384x96 text_banner:512x64 cantfind_banner:512x64 button_banner:384x192 " +
                 "buttons:96x144 volumebar:256x32 volumeicons:64x32 tab:256x192 heads:192x128 numbers:96x64 " +

@@ -68,13 +68,15 @@ namespace ContentGen
             });
         }
 
-        // SurfaceFormat.Color, one mip level, every pixel the asset's own colour.
+        // SurfaceFormat.Color, one mip level, every pixel the asset's own colour. The menu sheet's
+        // pieces overlap the text drawn under them, so it is see-through.
         static void TexturePayload(BinaryWriter b, string name, int w, int h)
         {
+            uint alpha = name == "gfx/menusheet" ? 0xA0u : 0xFFu;
             b.Write(0); b.Write(w); b.Write(h); b.Write(1);
             var pixels = new byte[w * h * 4];
             uint hash = Mgfx.Hash(Encoding.UTF8.GetBytes(name));
-            uint rgba = 0xFF000000u | (uint)(80 + hash % 160) | (uint)(80 + (hash >> 8) % 160) << 8 | (uint)(80 + (hash >> 16) % 160) << 16;
+            uint rgba = alpha << 24 | (uint)(80 + hash % 160) | (uint)(80 + (hash >> 8) % 160) << 8 | (uint)(80 + (hash >> 16) % 160) << 16;
             MemoryMarshal.Cast<byte, uint>(pixels.AsSpan()).Fill(rgba);
             b.Write(pixels.Length);
             b.Write(pixels);
