@@ -118,9 +118,8 @@ namespace Shuggy
 
       effect.CurrentTechnique.Passes[0].Apply();
 
-      // The map texture is read in the vertex stage; point sampling with clamping keeps each tile
-      // value exact at the map edges.
-      Global.graphics.GraphicsDevice.VertexSamplerStates[0] = SamplerState.PointClamp;
+      // The map texture is read in the vertex stage. MonoGame's OpenGL device has no vertex
+      // sampler slots to set point sampling with clamping on, so the texture's own sampler is used.
       Global.graphics.GraphicsDevice.DrawUserPrimitives( PrimitiveType.TriangleList, vertices, 0, vertices.Length/3);
 
       base.Draw( render );
