@@ -33,7 +33,10 @@ namespace Microsoft.Xna.Framework.Media
             TimeSpan duration = TimeSpan.FromMilliseconds(input.ReadInt32());
             IGraphicsDeviceService service = (IGraphicsDeviceService)input.ContentManager.ServiceProvider.GetService(typeof(IGraphicsDeviceService));
             Texture2D frame = new Texture2D(service.GraphicsDevice, width, height);
-            frame.SetData(new Color[width * height]);
+            // A video frame is opaque: the blank frame is black.
+            Color[] black = new Color[width * height];
+            Array.Fill(black, Color.Black);
+            frame.SetData(black);
             return new Video(width, height, duration, frame);
         }
     }
