@@ -69,10 +69,11 @@ namespace ContentGen
         }
 
         // SurfaceFormat.Color, one mip level, every pixel the asset's own colour. The menu sheet's
-        // pieces overlap the text drawn under them, so it is see-through.
+        // pieces overlap the text drawn under them, and the offer screen's foreground the panels
+        // drawn under it, so they are see-through.
         static void TexturePayload(BinaryWriter b, string name, int w, int h)
         {
-            uint alpha = name == "gfx/menusheet" ? 0xA0u : 0xFFu;
+            uint alpha = name == "gfx/menusheet" || name == "gfx/upsell/fore" ? 0xA0u : 0xFFu;
             b.Write(0); b.Write(w); b.Write(h); b.Write(1);
             var pixels = new byte[w * h * 4];
             uint hash = Mgfx.Hash(Encoding.UTF8.GetBytes(name));
