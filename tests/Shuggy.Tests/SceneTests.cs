@@ -40,7 +40,7 @@ namespace Shuggy.Tests
             this.fixture = fixture;
         }
 
-        static GameScene[] Stack(SceneManager manager)
+        internal static GameScene[] Stack(SceneManager manager)
         {
             FieldInfo field = typeof(SceneManager).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Instance);
             return ((LinkedList<GameScene>)field.GetValue(manager)).ToArray();
@@ -115,25 +115,6 @@ namespace Shuggy.Tests
                 GameScene.device0 = null;
                 GameScene.savegame0 = old;
             }
-        }
-
-        [Fact]
-        public void StartUpReachesMainMenu()
-        {
-            SceneManager manager = new SceneManager(new TitleScreen(), false);
-            for (int i = 0; i < 100 && !(Stack(manager)[0] is MainMenu); i++)
-            {
-                manager.Update();
-            }
-            GameScene[] scenes = Stack(manager);
-            Assert.IsType<MainMenu>(scenes[0]);
-            Assert.IsType<TitleScreen>(scenes[1]);
-            Assert.Equal(2, scenes.Length);
-            Assert.NotNull(Level_QuestMap.LevelList);
-            Assert.NotNull(Level_CoOpMap.LevelList);
-            // Trial: play, co-op, help & options, unlock, other games, return.
-            Array options = (Array)typeof(MenuBase).GetField("options", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scenes[0]);
-            Assert.Equal(6, options.Length);
         }
 
         [Fact]
