@@ -65,7 +65,7 @@ namespace ContentGen
                 "border_back:96x96 border_back_alt:1024x640 border_fore:96x96 menu_selected:32x48 topper_exit:384x96 " +
                 "topper_help:384x96 topper_main:384x96 topper_pause:384x96 topper_general:384x96 " +
                 "topper_leaderboard:384x96 text_banner:512x64 cantfind_banner:512x64 button_banner:384x192 " +
-                "buttons:96x144 volumebar:256x32 volumeicons:64x32 tab:256x192 heads:192x128 numbers:96x64 " +
+                "buttons:96x144 volumebar:24x32 volumeicons:64x32 tab:256x192 heads:192x128 numbers:96x64 " +
                 "divider:512x8 timer:64x64 waiting:128x64 linebreaker:512x32 tickbox_empty:32x32 " +
                 "tickbox_selected:32x32 tickbox_tick:32x32 border:192x192 stick_left:36x36 button_a:36x36 " +
                 "trigger_left:36x36 trigger_right:36x36 button_b:36x36 button_x:36x36 button_y:36x36 " +
