@@ -149,8 +149,8 @@ namespace Shuggy
 		    foreach (EffectPass pass in effect.CurrentTechnique.Passes) {
 			    pass.Apply();
 
-			    // Set after Apply so the vertex texture lookup of texttex uses point sampling.
-			    Global.graphics.GraphicsDevice.VertexSamplerStates[0] = SamplerState.PointClamp;
+			    // MonoGame's OpenGL device has no vertex sampler slots to set point sampling on,
+			    // so the vertex texture lookup of texttex uses the texture's own sampler.
 
 			    Global.graphics.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, 
 				    sparklecount*2);
