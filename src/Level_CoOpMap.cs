@@ -136,7 +136,7 @@ namespace Shuggy
         }
 
         /// <summary>
-        /// Base handling runs first. A win then records and saves progress only for player one.
+        /// Base handling runs first. A win then records and saves progress for both players.
         /// </summary>
         public override GameScene.Result BackToYou()
         {
@@ -147,6 +147,7 @@ namespace Shuggy
                 if (Global.keywon != null)
                     keymerge = 50;
 
+                WonTheLevel(1);
                 //only show cutscene if all levels are now won
                 if (WonTheLevel(0))
                 {
