@@ -53,7 +53,7 @@ namespace Shuggy
         public static float[] AREA_HUES = new float[] { 100f, 30f, 200f, 270f, 0f };
         public static Color[] AREA_COLORS = new Color[] { new Color(120, 220, 40), new Color(240, 160, 40), new Color(80, 160, 255), new Color(180, 100, 255), new Color(255, 60, 40) };
         public static int[] AREA_STARS_QUEST = new int[] { 0, 20, 40, 60, 80 };
-        public static int[] AREA_STARS_COOP = new int[] { 0, 6, 12, 18, 24 };
+        public static int[] AREA_STARS_COOP = new int[] { 0, 24, 12, 18, 6 };
 
         /// <summary>
         /// The licence state comes from the gamer services: trial until the game is bought.
