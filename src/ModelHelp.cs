@@ -16,6 +16,9 @@ namespace Shuggy
         public static BasicEffect CreateBasicEffect()
         {
             BasicEffect effect = new BasicEffect(Global.graphics.GraphicsDevice);
+            // Textured by default: callers only set Texture, and those drawing plain colours
+            // switch it off themselves.
+            effect.TextureEnabled = true;
             effect.View = view;
             effect.Projection = projection;
             return effect;
