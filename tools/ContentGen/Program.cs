@@ -157,9 +157,10 @@ namespace ContentGen
             for (int i = 0; i < Effects.GetLength(0); i++)
                 xnb.Effect("fx/" + Effects[i, 0], Effects[i, 1], Effects[i, 2]);
 
-            // Tutorial cards fit 320x240; the "Other Games" video is drawn at (650,180).
+            // Tutorial cards leave a video at most 256 px wide (HelpBox.Create_Rotate) and 160 high
+            // (Create_Zombie); the "Other Games" video is drawn at (650,180).
             for (int i = 0; i < 14; i++)
-                xnb.Video("video/tutorial" + i.ToString("00"), 320, 240, 3000);
+                xnb.Video("video/tutorial" + i.ToString("00"), 256, 144, 3000);
             xnb.Video("gateways/video", 480, 360, 5000);
             xnb.Video("video/upsell00", 640, 360, 9000);
             xnb.Video("video/upsell01", 640, 360, 9000);
