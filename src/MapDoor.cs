@@ -91,6 +91,8 @@ namespace Shuggy
             frame = 2;
             origin = new Vector2(texstrip[0].Width / 2f, 120);
             renderOffset = new Vector2(0.5f, 1.0f);
+            // The door is the tile it stands on (renderOffset is that tile's foot), not its art's size.
+            NormalSize = Vector2.One;
             savegame0 = save0;
             savegame1 = save1;
             level = reader.ReadInt32();
