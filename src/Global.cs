@@ -49,11 +49,13 @@ namespace Shuggy
         public static Color[] PLAYER_COLORS = new Color[] { new Color(120, 220, 40), new Color(240, 120, 40), new Color(80, 140, 255), new Color(240, 220, 60), new Color(220, 80, 220) };
 
         // Per area (graphics set 0 to 4): hue for glowing text, colour, and the keys needed to open
-        // the area's big door in quest and co-op.
+        // the area's big door in quest and co-op. Areas open in the order 0, 4, 2, 3, 1 (the boss
+        // each door waits for, BigMapDoor.DoorActivated), so the key counts rise in that order:
+        // every level of the areas before.
         public static float[] AREA_HUES = new float[] { 100f, 30f, 200f, 270f, 0f };
         public static Color[] AREA_COLORS = new Color[] { new Color(120, 220, 40), new Color(240, 160, 40), new Color(80, 160, 255), new Color(180, 100, 255), new Color(255, 60, 40) };
-        public static int[] AREA_STARS_QUEST = new int[] { 0, 20, 40, 60, 80 };
-        public static int[] AREA_STARS_COOP = new int[] { 0, 24, 12, 18, 6 };
+        public static int[] AREA_STARS_QUEST = new int[] { 0, 80, 31, 63, 20 };
+        public static int[] AREA_STARS_COOP = new int[] { 0, 28, 14, 21, 7 };
 
         /// <summary>
         /// The licence state comes from the gamer services: trial until the game is bought.
