@@ -104,11 +104,12 @@ namespace Shuggy
         }
 
         /// <summary>
-        /// As AngleDistToVector but with the angle measured anticlockwise, y up.
+        /// The angle measured anticlockwise from straight up (a clock hand at angle a points along
+        /// AngleDistToVector2(-a, d)).
         /// </summary>
         public static Vector2 AngleDistToVector2(float angle, float dist)
         {
-            return new Vector2((float)Math.Cos(angle) * dist, -(float)Math.Sin(angle) * dist);
+            return new Vector2(-(float)Math.Sin(angle) * dist, -(float)Math.Cos(angle) * dist);
         }
 
         public static float VectorToAngle(Vector2 v)

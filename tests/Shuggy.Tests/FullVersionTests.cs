@@ -422,9 +422,9 @@ namespace Shuggy.Tests
             List<CogWheel> cogs = Objects.OfType<CogWheel>().ToList();
             List<Set1Boss_Machine> machines = Objects.OfType<Set1Boss_Machine>().ToList();
             // The hands must be held where the bombs falling on them bounce into a machine: the big
-            // one up to the left, the small one up to the right. That takes some 80 tiles of rope
-            // pulled round the cogs, so the test turns the cogs as the rope does (CogWheel.Turn).
-            float[] aim = { -2.5f, -0.9f };
+            // one up to the left, the small one up to the right. The test turns the cogs as the
+            // rope does (CogWheel.Turn).
+            float[] aim = { -0.93f, 0.67f };
             Func<bool> steered = () =>
             {
                 for (int i = 0; i < 2; i++)
