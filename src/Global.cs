@@ -6,8 +6,9 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Shuggy
 {
     /// <summary>
-    /// Process-wide state, constants and maths helpers. Angles are in radians with y pointing down
-    /// the screen, so AngleDistToVector(0, d) points right and PiOver2 points down.
+    /// Process-wide state, constants and maths helpers. Angles are in radians, measured clockwise
+    /// from straight up with y pointing down the screen (as sprites turn), so AngleDistToVector(0, d)
+    /// points up and PiOver2 points right.
     /// </summary>
     static class Global
     {
@@ -100,7 +101,7 @@ namespace Shuggy
 
         public static Vector2 AngleDistToVector(float angle, float dist)
         {
-            return new Vector2((float)Math.Cos(angle) * dist, (float)Math.Sin(angle) * dist);
+            return new Vector2((float)Math.Sin(angle) * dist, -(float)Math.Cos(angle) * dist);
         }
 
         /// <summary>
@@ -114,7 +115,7 @@ namespace Shuggy
 
         public static float VectorToAngle(Vector2 v)
         {
-            return AngleInRange((float)Math.Atan2(v.Y, v.X));
+            return AngleInRange((float)Math.Atan2(v.X, -v.Y));
         }
 
         public static float VectorToDist(Vector2 v)
