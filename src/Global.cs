@@ -105,12 +105,13 @@ namespace Shuggy
         }
 
         /// <summary>
-        /// The angle measured anticlockwise from straight up (a clock hand at angle a points along
-        /// AngleDistToVector2(-a, d)).
+        /// AngleDistToVector with y flipped: the angle measured anticlockwise from straight down. A
+        /// clock hand at angle a points along AngleDistToVector2(-a, d), as its art hangs from the
+        /// pivot (origin 24,24) turned by a.
         /// </summary>
         public static Vector2 AngleDistToVector2(float angle, float dist)
         {
-            return new Vector2(-(float)Math.Sin(angle) * dist, -(float)Math.Cos(angle) * dist);
+            return new Vector2((float)Math.Sin(angle) * dist, (float)Math.Cos(angle) * dist);
         }
 
         public static float VectorToAngle(Vector2 v)
