@@ -418,21 +418,44 @@ namespace Shuggy.Tests
         public void ClockMachinesBreakUnderSteeredBombsAndTheCreditsLeadBackToTheMenu()
         {
             ScriptScene menu = EnterBoss("clocktower", 137);
-            List<Set1Boss_Hand> hands = Objects.OfType<Set1Boss_Hand>().ToList();
-            List<CogWheel> cogs = Objects.OfType<CogWheel>().ToList();
             List<Set1Boss_Machine> machines = Objects.OfType<Set1Boss_Machine>().ToList();
-            // The hands must be held where the bombs falling on them bounce into a machine: the big
-            // one up to the left, the small one up to the right. The test turns the cogs as the
-            // rope does (CogWheel.Turn).
-            float[] aim = { -0.93f, 0.67f };
-            Func<bool> steered = () =>
+            Set1Boss_Bomber bomber = Objects.OfType<Set1Boss_Bomber>().Single();
+            // Bombs fall in turn at x 35 and 29 (35 next while "explosion" is 0), and a hand swung
+            // out to a bomb's side throws it into that side's machine. The side played is the
+            // falling bomb's, or else the next one's, unless its machine is broken.
+            Func<int> side = () =>
             {
-                for (int i = 0; i < 2; i++)
-                    cogs[i].Turn(2 * (Field<float>(hands[i], "angle") - aim[i]), false);
-                return machines.All(m => m.Complete());
+                Set1Boss_Bomb bomb = Objects.OfType<Set1Boss_Bomb>().FirstOrDefault(b => b.Centre.Y < 20);
+                int s = bomb != null ? (bomb.Centre.X > 32 ? 1 : 0) : 1 - Field<int>(bomber, "explosion");
+                return machines[s].Complete() ? 1 - s : s;
             };
+            Func<bool> won = () => machines.All(m => m.Complete());
+            // Robots from the machines fall by the cog blocks and walk the middle floor till they
+            // drop off it; the player waits for them in the gap between the blocks or in the pit.
+            Func<float, float> steer = x =>
+            {
+                float p = player.Centre.X - 32, s = Math.Abs(p) > 1 ? p : x - 32;
+                if (!Objects.OfType<EvilRobot>().Any(r => (r.Centre.X - 32) * s > 0))
+                    return x;
+                return Math.Abs(p) <= 1 ? player.Centre.X : p < 0 ? Math.Min(x, 18) : Math.Max(x, 46);
+            };
+            for (int n = 0; n < 100 && !won(); n++)
+            {
+                // The rope from its block (a hit breaks it) onto the cog's block, off its far side
+                // so the rope wraps the cog from there, and out to the end of the pit.
+                if (player.RopeLength() == 0)
+                {
+                    Assert.True(Go(32, () => Math.Abs(32 - player.Centre.X) < 0.2f && player.Vector.X == 0, null, 3000, steer));
+                    Tap(Keys.Enter);
+                }
+                int to = side();
+                float top = to == 0 ? 30 : 34;
+                Func<bool> stop = () => player.RopeLength() == 0 || side() != to || won();
+                Assert.True(Go(top, () => stop() || Math.Abs(top - player.Centre.X) < 0.2f && player.Vector.X == 0, null, 3000, steer));
+                Assert.True(Go(to == 0 ? 2 : 62, stop, null, 3000, steer));
+            }
+            Assert.True(won());
             Func<GameObject, bool> robot = g => g is EvilRobot;
-            Assert.True(Go(32, steered, robot, 8000));
             Assert.True(Go(32, () => !Objects.OfType<Gem>().Any(g => g.Pos.Y < 20), robot));
             Assert.True(Collect(robot));
             Comic(9);
