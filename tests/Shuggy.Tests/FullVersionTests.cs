@@ -152,9 +152,9 @@ namespace Shuggy.Tests
         }
 
         // Stops with the player's centre at x.
-        bool At(float x)
+        bool At(float x, Func<float, float> steer = null)
         {
-            return Go(x, () => Math.Abs(x - player.Centre.X) < 0.2f && player.Vector.X == 0);
+            return Go(x, () => Math.Abs(x - player.Centre.X) < 0.2f && player.Vector.X == 0, null, 3000, steer);
         }
 
         bool Collect(Func<GameObject, bool> danger = null)
@@ -445,7 +445,7 @@ namespace Shuggy.Tests
                 // so the rope wraps the cog from there, and out to the end of the pit.
                 if (player.RopeLength() == 0)
                 {
-                    Assert.True(Go(32, () => Math.Abs(32 - player.Centre.X) < 0.2f && player.Vector.X == 0, null, 3000, steer));
+                    Assert.True(At(32, steer));
                     Tap(Keys.Enter);
                 }
                 int to = side();
