@@ -546,9 +546,10 @@ namespace Shuggy
         // Index into all by object Id, -1 when absent.
         public int[] idmap;
 
+        // Null once the object has gone (the friend scripts test for it, e.g. after a win).
         public GameObject GetObj(int id)
         {
-            return all[idmap[id]];
+            return idmap[id] < 0 ? null : all[idmap[id]];
         }
     }
 
