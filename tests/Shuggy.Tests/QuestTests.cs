@@ -201,6 +201,19 @@ namespace Shuggy.Tests
         }
 
         [Fact]
+        public void FriendsScriptRunsOnAfterTheWinTakesShuggyAway()
+        {
+            // The friend looks Shuggy up by id every update; a won level has taken him off the list.
+            Level_Normal level = new Level_Normal(30, null);
+            SceneManager manager = Start(level);
+            Run(manager, 25);
+            Run(manager, 2, Keys.Space);
+            for (int i = 0; i < 600 && Field(level, "state").ToString() != "Won"; i++)
+                Run(manager, 1, Keys.D);
+            Assert.Equal("Won", Field(level, "state").ToString());
+        }
+
+        [Fact]
         public void SlowerWinKeepsTheBestTime()
         {
             SaveGame save = new SaveGame();
