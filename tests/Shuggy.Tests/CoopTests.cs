@@ -51,15 +51,7 @@ namespace Shuggy.Tests
             scenesField.SetValue(null, manager);
         }
 
-        GameScene Top
-        {
-            get { return ((LinkedList<GameScene>)typeof(SceneManager).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager)).First.Value; }
-        }
-
-        static T Get<T>(Level level, string name)
-        {
-            return (T)typeof(Level).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
-        }
+        GameScene Top { get { return GameFixture.Top(manager); } }
 
         void Until(Func<bool> done, int frames = 600)
         {
@@ -93,8 +85,8 @@ namespace Shuggy.Tests
 
             Until(() => Top is Level_CoOpMap);
             Level hub = (Level)Top;
-            Player walker = Get<List<Player>>(hub, "players")[0];
-            List<MapDoor> doors = Get<List<GameObject>>(hub, "objects").OfType<MapDoor>().ToList();
+            Player walker = GameFixture.Field<List<Player>>(hub, "players")[0];
+            List<MapDoor> doors = GameFixture.Field<List<GameObject>>(hub, "objects").OfType<MapDoor>().ToList();
             MapDoor first = doors.Single(d => d.Level == 0), next = doors.Single(d => d.Level == 1);
             Assert.True(first.Open);
             Assert.False(next.Open);
@@ -105,7 +97,7 @@ namespace Shuggy.Tests
 
             Until(() => Top is Level_CoOp);
             Level level = (Level)Top;
-            List<Player> players = Get<List<Player>>(level, "players");
+            List<Player> players = GameFixture.Field<List<Player>>(level, "players");
             Assert.Equal(new int[] { 0, 1 }, players.Select(p => p.PlayerNumber));
             float start2 = players[1].Pos.X;
             fixture.Frames(60);
@@ -128,14 +120,14 @@ namespace Shuggy.Tests
         {
             Level_CoOpMap hub = new Level_CoOpMap("dungeon", -1);
             hub.InitScene();
-            List<GameObject> objects = Get<List<GameObject>>(hub, "objects");
+            List<GameObject> objects = GameFixture.Field<List<GameObject>>(hub, "objects");
             foreach (MapDoor door in objects.OfType<MapDoor>())
                 GameScene.savegame0.MarkLevelDone(false, door.Level, 1);
 
             hub = new Level_CoOpMap("dungeon", -1);
             hub.InitScene();
             // The door on the map (the cut-away copies have no reader, so Id -1).
-            BigMapDoor next = Get<List<GameObject>>(hub, "objects").OfType<BigMapDoor>().Single(d => d.Id >= 0);
+            BigMapDoor next = GameFixture.Field<List<GameObject>>(hub, "objects").OfType<BigMapDoor>().Single(d => d.Id >= 0);
             Assert.True(next.Open);
         }
     }

@@ -48,16 +48,8 @@ namespace Shuggy.Tests
             GameFixture.Hold();
         }
 
-        static T Field<T>(object obj, string name)
-        {
-            FieldInfo field = null;
-            for (Type type = obj.GetType(); field == null; type = type.BaseType)
-                field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            return (T)field.GetValue(obj);
-        }
-
-        GameScene Top { get { return Field<LinkedList<GameScene>>(manager, "scenes").First.Value; } }
-        List<GameObject> Objects { get { return Field<List<GameObject>>(level, "objects"); } }
+        GameScene Top { get { return GameFixture.Top(manager); } }
+        List<GameObject> Objects { get { return GameFixture.Field<List<GameObject>>(level, "objects"); } }
 
         void Frame()
         {
@@ -100,7 +92,7 @@ namespace Shuggy.Tests
             if (scene is Level)
             {
                 level = (Level)scene;
-                player = Field<List<Player>>(level, "players")[0];
+                player = GameFixture.Field<List<Player>>(level, "players")[0];
             }
             return menu;
         }
@@ -145,7 +137,7 @@ namespace Shuggy.Tests
                 lastx = player.Pos.X;
                 GameFixture.Hold(keys.ToArray());
                 Frame();
-                if (Field<object>(level, "state").ToString() == "Dying")
+                if (GameFixture.Field<object>(level, "state").ToString() == "Dying")
                     return false;
             }
             return false;
@@ -187,7 +179,7 @@ namespace Shuggy.Tests
             Level_Normal bosslevel = Assert.IsType<Level_Normal>(Top);
             Assert.Equal(boss, bosslevel.levelnumber);
             level = bosslevel;
-            player = Field<List<Player>>(level, "players")[0];
+            player = GameFixture.Field<List<Player>>(level, "players")[0];
             Tap(Keys.Space);
             return menu;
         }
@@ -199,7 +191,7 @@ namespace Shuggy.Tests
             for (int i = 0; i < 600 && !(Top is ComicView); i++)
                 Frame();
             ComicView comic = Assert.IsType<ComicView>(Top);
-            Assert.Equal(n, Field<int>(comic, "comic"));
+            Assert.Equal(n, GameFixture.Field<int>(comic, "comic"));
             Assert.NotNull(GfxMain.comics[n]);
             Assert.NotEqual("", TextMan.GetString("COMIC" + n + "_0"));
             for (int i = 0; i < 60 && Top == comic; i++)
@@ -350,7 +342,7 @@ namespace Shuggy.Tests
             };
             Func<bool> safe = () => !paintings.Any(p => falling(p) && Math.Abs(p.Centre.X - player.Centre.X) < 4);
             // The switch the zapper wants off changes after every hit.
-            Func<Switch, bool> wrong = s => s.Active() == (switches.IndexOf(s) == Field<int>(zapper, "unused"));
+            Func<Switch, bool> wrong = s => s.Active() == (switches.IndexOf(s) == GameFixture.Field<int>(zapper, "unused"));
             while (!ghost.IsDead())
             {
                 int row = ghost.Row;
@@ -411,7 +403,7 @@ namespace Shuggy.Tests
             // Over cog 0's block, then down into the pit beyond it, pulling rope round the cog.
             Assert.True(At(26.8f));
             Assert.True(At(20));
-            Assert.True(Field<float>(hand, "angle") > 0.2f, "hand at " + Field<float>(hand, "angle"));
+            Assert.True(GameFixture.Field<float>(hand, "angle") > 0.2f, "hand at " + GameFixture.Field<float>(hand, "angle"));
         }
 
         [Fact]
@@ -426,7 +418,7 @@ namespace Shuggy.Tests
             Func<int> side = () =>
             {
                 Set1Boss_Bomb bomb = Objects.OfType<Set1Boss_Bomb>().FirstOrDefault(b => b.Centre.Y < 20);
-                int s = bomb != null ? (bomb.Centre.X > 32 ? 1 : 0) : 1 - Field<int>(bomber, "explosion");
+                int s = bomb != null ? (bomb.Centre.X > 32 ? 1 : 0) : 1 - GameFixture.Field<int>(bomber, "explosion");
                 return machines[s].Complete() ? 1 - s : s;
             };
             Func<bool> won = () => machines.All(m => m.Complete());

@@ -78,6 +78,25 @@ namespace Shuggy.Tests
             update();
         }
 
+        /// <summary>
+        /// Reads a field of any access by name, declared on the object's type or a base of it.
+        /// </summary>
+        internal static T Field<T>(object obj, string name)
+        {
+            FieldInfo field = null;
+            for (Type type = obj.GetType(); field == null; type = type.BaseType)
+                field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            return (T)field.GetValue(obj);
+        }
+
+        /// <summary>
+        /// The scene on top of the manager's stack.
+        /// </summary>
+        internal static GameScene Top(SceneManager manager)
+        {
+            return Field<LinkedList<GameScene>>(manager, "scenes").First.Value;
+        }
+
         public void Dispose()
         {
             Hold();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -93,7 +92,7 @@ namespace Shuggy.Tests
             Level_Normal level = new Level_Normal(8, null);
             level.InitScene();
             Map map = level.map;
-            List<Player> players = (List<Player>)typeof(Level).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
+            List<Player> players = GameFixture.Field<List<Player>>(level, "players");
             Player player = players[0];
             float floor;
 

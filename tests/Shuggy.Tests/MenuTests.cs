@@ -23,15 +23,9 @@ namespace Shuggy.Tests
             this.fixture = fixture;
         }
 
-        static GameScene Top(SceneManager manager)
-        {
-            FieldInfo field = typeof(SceneManager).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Instance);
-            return ((LinkedList<GameScene>)field.GetValue(manager)).First.Value;
-        }
-
         static Player Player(Level level)
         {
-            return ((List<Player>)typeof(Level).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level))[0];
+            return GameFixture.Field<List<Player>>(level, "players")[0];
         }
 
         static void Run(SceneManager manager, int frames, params Keys[] held)
@@ -79,13 +73,13 @@ namespace Shuggy.Tests
                 Run(manager, 40);
 
                 // Walk right to the first door and go in.
-                Level_QuestMap hub = (Level_QuestMap)Top(manager);
+                Level_QuestMap hub = (Level_QuestMap)GameFixture.Top(manager);
                 FieldInfo door = typeof(Level_Map).GetField("activedoor", BindingFlags.NonPublic | BindingFlags.Instance);
                 for (int i = 0; i < 600 && door.GetValue(hub) == null; i++)
                     Run(manager, 1, Keys.D);
                 Press(manager, Keys.Enter);
                 Run(manager, 1);
-                Level level = (Level)Top(manager);
+                Level level = (Level)GameFixture.Top(manager);
                 Vector2 start = Player(level).Pos;
                 Run(manager, 40);
                 Press(manager, Keys.Space);
@@ -101,13 +95,13 @@ namespace Shuggy.Tests
                 Assert.Equal(moved, Player(level).Pos);
                 Press(manager, Keys.Escape);
                 Assert.False(Global.soundman.paused);
-                Assert.Same(level, Top(manager));
+                Assert.Same(level, GameFixture.Top(manager));
 
                 // Restart level, "sure?" starts on No: Up to Yes. The hub builds the level anew.
                 Press(manager, Keys.Escape, Keys.Down, Keys.Enter, Keys.Up, Keys.Enter);
-                for (int i = 0; i < 600 && Top(manager) == level; i++)
+                for (int i = 0; i < 600 && GameFixture.Top(manager) == level; i++)
                     Run(manager, 1);
-                Level again = (Level)Top(manager);
+                Level again = (Level)GameFixture.Top(manager);
                 Assert.NotSame(level, again);
                 Assert.Equal(level.levelnumber, again.levelnumber);
                 Assert.Equal(start, Player(again).Pos);
@@ -115,7 +109,7 @@ namespace Shuggy.Tests
                 // Back to menu, then Yes.
                 Run(manager, 40);
                 Press(manager, Keys.Escape, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter, Keys.Up, Keys.Enter);
-                Assert.Same(menu, Top(manager));
+                Assert.Same(menu, GameFixture.Top(manager));
                 Assert.Equal(1, menu.backs);
             }
             finally
@@ -146,7 +140,7 @@ namespace Shuggy.Tests
 
                 // Controls: highlight Action, Down to Up, Right to Right, Enter to define it as L.
                 Press(manager, Keys.Down, Keys.Enter, Keys.Enter, Keys.Down, Keys.Right, Keys.Enter, Keys.L, Keys.Escape, Keys.Escape);
-                Assert.IsType<HelpOptions>(Top(manager));
+                Assert.IsType<HelpOptions>(GameFixture.Top(manager));
 
                 Level level = new Level_Normal(8, null);
                 level.InitScene();

@@ -26,21 +26,6 @@ namespace Shuggy.Tests
             }
         }
 
-        static object Field(object obj, string name)
-        {
-            for (Type t = obj.GetType(); ; t = t.BaseType)
-            {
-                FieldInfo field = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (field != null)
-                    return field.GetValue(obj);
-            }
-        }
-
-        static GameScene Top(SceneManager manager)
-        {
-            return SceneTests.Stack(manager)[0];
-        }
-
         static SceneManager Start(GameScene scene)
         {
             ScriptScene root = new ScriptScene();
@@ -68,7 +53,7 @@ namespace Shuggy.Tests
         // Holds D until the player passes x, then lets it slide to a stop.
         static void WalkRight(SceneManager manager, float x)
         {
-            Player player = ((List<Player>)Field(Top(manager), "players"))[0];
+            Player player = GameFixture.Field<List<Player>>(GameFixture.Top(manager), "players")[0];
             while (player.Pos.X < x)
                 Run(manager, 1, Keys.D);
             Run(manager, 40);
@@ -95,35 +80,35 @@ namespace Shuggy.Tests
                 GameScene.savegame0.MarkTutDone(SaveGame.Tutorial.Initial);
                 GameScene.savegame0.MarkTutDone(SaveGame.Tutorial.Rotate);
                 SceneManager manager = Start(new Level_QuestMap("dungeon", -1));
-                GameScene hub = Top(manager);
+                GameScene hub = GameFixture.Top(manager);
 
                 WalkRight(manager, 7.6f);
                 Run(manager, 2, Keys.Enter);
                 Run(manager, 40);
-                Level_Normal level = Assert.IsType<Level_Normal>(Top(manager));
+                Level_Normal level = Assert.IsType<Level_Normal>(GameFixture.Top(manager));
                 Assert.Equal(8, level.levelnumber);
 
                 PlayAcross(manager);
-                for (int i = 0; i < 600 && Top(manager) != hub; i++)
+                for (int i = 0; i < 600 && GameFixture.Top(manager) != hub; i++)
                     Run(manager, 1);
-                Assert.Same(hub, Top(manager));
+                Assert.Same(hub, GameFixture.Top(manager));
                 Assert.True(GameScene.savegame0.LevelDone(true, 8));
                 Assert.True(GameScene.savegame0.LevelTime(true, 8) < SaveGame.defaulttime);
 
                 // The key flies to the counter; then the doors are checked again.
                 Run(manager, 150);
-                MapDoor[] doors = ((List<GameObject>)Field(hub, "objects")).OfType<MapDoor>().ToArray();
+                MapDoor[] doors = GameFixture.Field<List<GameObject>>(hub, "objects").OfType<MapDoor>().ToArray();
                 MapDoor next = doors.First(d => d.Level == 76), shut = doors.First(d => d.Level == 52);
                 Assert.True(next.Open);
-                Assert.True((bool)Field(next, "guidearrow"));
+                Assert.True(GameFixture.Field<bool>(next, "guidearrow"));
                 Assert.False(shut.Open);
 
                 // Enter at a door that is not open yet does nothing.
                 WalkRight(manager, 13.3f);
-                Assert.True(shut.Hit(((List<Player>)Field(hub, "players"))[0]));
+                Assert.True(shut.Hit(GameFixture.Field<List<Player>>(hub, "players")[0]));
                 Run(manager, 2, Keys.Enter);
                 Run(manager, 40);
-                Assert.Same(hub, Top(manager));
+                Assert.Same(hub, GameFixture.Top(manager));
             }
             finally
             {
@@ -184,14 +169,14 @@ namespace Shuggy.Tests
                 Level_Normal level = new Level_Normal(52, null);
                 SceneManager manager = Start(level);
                 PlayAcross(manager);
-                Assert.DoesNotContain(((List<GameObject>)Field(level, "objects")).OfType<Gem>(), g => !g.CollectedAtSomePoint);
-                Assert.Equal("Normal", Field(level, "state").ToString());
+                Assert.DoesNotContain(GameFixture.Field<List<GameObject>>(level, "objects").OfType<Gem>(), g => !g.CollectedAtSomePoint);
+                Assert.Equal("Normal", GameFixture.Field<object>(level, "state").ToString());
 
                 // A Shmoo breaks the cage.
                 Vector2 cage;
                 Assert.True(level.map.ShmooHit(new Vector2(30, 20), Vector2.One, out cage));
                 Run(manager, 2);
-                Assert.Equal("Won", Field(level, "state").ToString());
+                Assert.Equal("Won", GameFixture.Field<object>(level, "state").ToString());
             }
             finally
             {
@@ -208,9 +193,9 @@ namespace Shuggy.Tests
             SceneManager manager = Start(level);
             Run(manager, 25);
             Run(manager, 2, Keys.Space);
-            for (int i = 0; i < 600 && Field(level, "state").ToString() != "Won"; i++)
+            for (int i = 0; i < 600 && GameFixture.Field<object>(level, "state").ToString() != "Won"; i++)
                 Run(manager, 1, Keys.D);
-            Assert.Equal("Won", Field(level, "state").ToString());
+            Assert.Equal("Won", GameFixture.Field<object>(level, "state").ToString());
         }
 
         [Fact]

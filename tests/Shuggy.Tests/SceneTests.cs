@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -42,8 +41,7 @@ namespace Shuggy.Tests
 
         internal static GameScene[] Stack(SceneManager manager)
         {
-            FieldInfo field = typeof(SceneManager).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Instance);
-            return ((LinkedList<GameScene>)field.GetValue(manager)).ToArray();
+            return GameFixture.Field<LinkedList<GameScene>>(manager, "scenes").ToArray();
         }
 
         static void Step(SceneManager manager, ScriptScene top, GameScene.Result result)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -9,11 +8,6 @@ namespace Shuggy.Tests
     [Collection("Game")]
     public class StartTests
     {
-        static object Field(Type type, object o, string name)
-        {
-            return type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         /// <summary>
         /// Runs out a scene wipe, during which input is dropped.
         /// </summary>
@@ -51,17 +45,17 @@ namespace Shuggy.Tests
             Assert.NotNull(Level_QuestMap.LevelList);
             Assert.NotNull(Level_CoOpMap.LevelList);
 
-            object[] options = ((Array)Field(typeof(MenuBase), scenes[0], "options")).Cast<object>().ToArray();
+            object[] options = GameFixture.Field<Array>(scenes[0], "options").Cast<object>().ToArray();
             string[] labels = { "LOBBY_PLAY_GAME", "LOCALMENU_COOP", "MAINMENU_HELPOPTS", "MAINMENU_UNLOCK", "MAINMENU_OTHERGAMES", "MAINMENU_RETURN" };
-            Assert.Equal(labels.Select(TextMan.GetString), options.Select(o => (string)Field(o.GetType(), o, "text")));
-            Assert.Equal("GreyCantSelect", Field(options[3].GetType(), options[3], "type").ToString());
+            Assert.Equal(labels.Select(TextMan.GetString), options.Select(o => GameFixture.Field<string>(o, "text")));
+            Assert.Equal("GreyCantSelect", GameFixture.Field<object>(options[3], "type").ToString());
 
             // The highlight steps over the greyed unlock entry.
             for (int i = 0; i < 3; i++)
             {
                 GameFixture.Tap(Keys.Down, () => manager.Update());
             }
-            Assert.Equal(4, Field(typeof(MenuBase), scenes[0], "selected"));
+            Assert.Equal(4, GameFixture.Field<int>(scenes[0], "selected"));
         }
 
         [Fact]
