@@ -27,7 +27,6 @@ namespace Shuggy
             ab |= Flags.Solid | Flags.BackGround;
             texstrip = GfxMain.Objects.door;
             NormalSize = new Vector2(1, 2);
-            startpos = pos;
         }
 
         public override UpdateAction Update(Map map, GameObjects objects)
@@ -69,13 +68,8 @@ namespace Shuggy
 
         public override void Draw(RenderOpts render, Map map)
         {
-            ShugTex tex = texstrip[frame];
-            Map.RenderArgs args = new Map.RenderArgs(render.masked, tex, pos);
-            args.scale = Size * TileInfo.SIZE / tex.Size;
             // A door that doesn't slide fades out instead.
-            if (!slide)
-                args.tint = Color.White * (1 - opening);
-            map.DrawOnMap(ref args);
+            DrawOverBox(render, map, slide ? Color.White : Color.White * (1 - opening));
         }
     }
 }

@@ -437,6 +437,18 @@ namespace Shuggy
             DrawExtra(render, map, texstrip[frame], offset, color, scale, origin, angle);
         }
 
+        /// <summary>
+        /// Draws texstrip[frame] stretched over the world box from pos.
+        /// </summary>
+        protected void DrawOverBox(RenderOpts render, Map map, Color tint)
+        {
+            ShugTex tex = texstrip[frame];
+            Map.RenderArgs args = new Map.RenderArgs(render.masked, tex, pos);
+            args.scale = Size * TileInfo.SIZE / tex.Size;
+            args.tint = tint;
+            map.DrawOnMap(ref args);
+        }
+
         public virtual void DrawBackGround(RenderOpts render, Map map, bool overlay) { DrawLayer(render, map, overlay, Flags.BackGround); }
         public virtual void DrawMidGround(RenderOpts render, Map map, bool overlay) { DrawLayer(render, map, overlay, Flags.None); }
         public virtual void DrawForeGround(RenderOpts render, Map map, bool overlay) { DrawLayer(render, map, overlay, Flags.ForeGround); }

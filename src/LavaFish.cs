@@ -20,7 +20,6 @@ namespace Shuggy
         {
             texstrip = GfxMain.Objects.lavafish;
             NormalSize = new Vector2(1, 1);
-            startpos = pos;
             // Fish side by side leap out of step, the same way on every time-slip loop.
             firstwait = wait = 1 + ConsistentRandom().Next(WAIT_TIME);
         }

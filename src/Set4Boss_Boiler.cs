@@ -113,16 +113,13 @@ namespace Shuggy
 
         public override void Draw(RenderOpts render, Map map)
         {
-            ShugTex tex = texstrip[frame];
-            Map.RenderArgs args = new Map.RenderArgs(render.masked, tex, pos);
-            args.scale = Size * TileInfo.SIZE / tex.Size;
-            map.DrawOnMap(ref args);
+            DrawOverBox(render, map, Color.White);
             if (state != State.Heating)
                 return;
 
             // Flames in the fire door, growing with the pressure.
-            tex = GfxSet4.Boss.fire[(ticks / 4) % 4];
-            args = new Map.RenderArgs(render.masked, tex, pos + new Vector2(2, 4), tex.Centre);
+            ShugTex tex = GfxSet4.Boss.fire[(ticks / 4) % 4];
+            Map.RenderArgs args = new Map.RenderArgs(render.masked, tex, pos + new Vector2(2, 4), tex.Centre);
             args.scale = new Vector2(1 + pressure);
             map.DrawOnMap(ref args);
 

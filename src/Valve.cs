@@ -40,10 +40,7 @@ namespace Shuggy
 
         public override void Draw(RenderOpts render, Map map)
         {
-            ShugTex tex = texstrip[frame];
-            Map.RenderArgs args = new Map.RenderArgs(render.masked, tex, pos);
-            args.scale = Size * TileInfo.SIZE / tex.Size;
-            map.DrawOnMap(ref args);
+            DrawOverBox(render, map, Color.White);
         }
     }
 }
