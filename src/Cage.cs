@@ -249,8 +249,8 @@ namespace Shuggy
 
 		public Vector2 GetActivatedPos()
 		{
-			// When activers is empty the result is the origin, not the target position.
-			if(activers.Length==0)
+			// When activers is empty, or its first target is not Activated, the result is the origin.
+			if(activers.Length==0 || activers[0]==null)
 				return(Vector2.Zero);
 			return(activers[0].Centre);
 		}
