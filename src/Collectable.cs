@@ -134,9 +134,9 @@ namespace Shuggy
             if (bottom == pos.Y + Size.Y)
                 bottom--;
 
-            for (int y = top; y < bottom; ++y)
+            for (int y = top; y <= bottom; ++y)
             {
-                for (int x = left; x < right; ++x)
+                for (int x = left; x <= right; ++x)
                 {
                     if (map.SolidSquare(x, y))
                         pos = unblockpos;

@@ -111,5 +111,15 @@ namespace Shuggy.Tests
             Assert.Equal(block.Pos.Y, faller.Pos.Y + faller.Size.Y, 3);
             Assert.Equal(7f, block.Pos.Y + block.Size.Y, 3);
         }
+
+        [Fact]
+        public void ABlockDroppedFlushInAWallGoesToTheDropPoint()
+        {
+            LevelReader reader = Record(new Vector2(0, 3));
+            Map map = new Map_Theme2(reader, new List<MapRotation>());
+            LiftBlock block = new LiftBlock(reader, new LevelData());
+            block.EndCarry(map, new Vector2(4, 3));
+            Assert.Equal(new Vector2(4, 3), block.Pos);
+        }
     }
 }
