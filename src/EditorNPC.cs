@@ -37,15 +37,16 @@ namespace Shuggy
       // Empty lines are dropped, while a line of only spaces fails with the parameter-count
       // message.
       var lines = s.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-      moves = new NPC.Action[lines.Length];
+      var parsed = new NPC.Action[lines.Length];
       for (int i = 0; i < lines.Length; i++)
       {
-        moves[i] = new NPC.Action(null);
-        var ret = moves[i].SetString(lines[i]);
+        parsed[i] = new NPC.Action(null);
+        var ret = parsed[i].SetString(lines[i]);
         // Returns at the first bad line.
         if(ret != null)
           return ret + " in line \"" + lines[i] + "\"";
       }
+      moves = parsed;
       return null;
     }
 
