@@ -315,7 +315,12 @@ namespace Shuggy
 					break;
 				case MultiplayerMessages.PacketTypes.LaunchGem:
 					startpos = incomingMessage.position;
-					Collected = false;
+					frame = 0;
+					collectTime = int.MaxValue;
+					vector = Vector2.Zero;
+					pos = startpos;
+					ab &= ~Flags.EarlyRemove; // No longer removed
+					UpdateMultiPlayerTicker = 60 * 4;
 					delayMultiPlayerShow = incomingMessage.timeDelay;
 					break;
 			}
