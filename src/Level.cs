@@ -896,25 +896,26 @@ namespace Shuggy
 				
 				if (this.state != Level.State.Dying || this.objects[i].AlwaysUpdate)
 				{
-					action = this.objects[i].Update(this.map, objectsclass);
+					GameObject updated = this.objects[i];
+					action = updated.Update(this.map, objectsclass);
 					if ((action & GameObject.UpdateAction.NetworkDeathMessageReceived) != GameObject.UpdateAction.None)
 					{
 						this.PlayerDied(this.objects[i] as Player, true, objectsclass);
 					}
 					if ((action & GameObject.UpdateAction.Remove) != GameObject.UpdateAction.None)
 					{
-						// Index i now refers to the next object, so the Death and GemBlobs checks
-						// below apply to that object rather than the one that was removed.
+						// Index i now refers to the next object; the Death and GemBlobs checks
+						// below still apply to the object that was updated.
 						this.objects.RemoveAt(i--);
 					}
 					if ((action & GameObject.UpdateAction.Death) != GameObject.UpdateAction.None &&
 						this.state == Level.State.Normal)
 					{
-						this.PlayerDied(this.objects[i] as Player, false, objectsclass);
+						this.PlayerDied(updated as Player, false, objectsclass);
 					}
 					if ((action & GameObject.UpdateAction.GemBlobs) != GameObject.UpdateAction.None)
 					{
-						this.objects.Add(new GemBurst(this.objects[i], GemBurst.Type.SmallBurst, this.levdata));
+						this.objects.Add(new GemBurst(updated, GemBurst.Type.SmallBurst, this.levdata));
 						this.blurring.Boost();
 					}
 				}
