@@ -63,7 +63,7 @@ namespace Shuggy
 
             Init(map, null);
             levelsinfo = coopinfo;
-            for (int i = 0; i < Global.COOP_LEVEL_COUNT; ++i)
+            for (int i = 0; levelsinfo != null && i < Global.COOP_LEVEL_COUNT; ++i)
             {
                 if (levelsinfo[i] != null)
                 {

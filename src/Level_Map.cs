@@ -260,7 +260,7 @@ namespace Shuggy
 		}
 		private void HitDoor(MapDoor door)
 		{
-            if (!door.Open)
+            if (!door.Open || levelsinfo == null)
             {
 				return;
 			}

@@ -106,7 +106,7 @@ namespace Shuggy
             levelsinfo = questinfo;
             // Slots with no level file are null and are skipped. Best times come only from player
             // one's save.
-            for (int i = 0; i < Global.QUEST_LEVEL_COUNT; ++i)
+            for (int i = 0; levelsinfo != null && i < Global.QUEST_LEVEL_COUNT; ++i)
             {
                 if (levelsinfo[i] != null)
                     levelsinfo[i].besttime = GameScene.savegame0.LevelTime(true, i);
