@@ -129,7 +129,7 @@ namespace Shuggy
         else
           speed -= 0.003f;
       }
-      else
+      if ( (dirnhit & (Direction.Left | Direction.Right)) == 0 )
         speed -= speed * 0.01f;
 
       float grav = (float) (0.02 * Math.Sin( angle ));
