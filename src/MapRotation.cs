@@ -90,12 +90,14 @@ namespace Shuggy
         // Rotate the screen with a swoopy motion
         public State UpdateSwoopy()
         {
-            // A local that hides the field, so this method leaves LastState unchanged.
+            // A local that hides the field; the field is kept in step so LastState follows it.
             State laststate = State.None;
 
             // If starting, update accordingly
             if (angle == 0)
                 laststate = State.Start;
+
+            this.laststate = laststate;
 
             // Whereas regular update causes a straight rotation, by
             // implementing a formula, the rotation speeds up then
@@ -114,6 +116,7 @@ namespace Shuggy
                 // Snaps only within about 0.18 degrees of 90 degrees while moving slower than 0.01
                 // rad per update.
                 angle = MathHelper.PiOver2;
+                this.laststate = State.Done;
                 return State.Done;
             }
 
@@ -122,6 +125,7 @@ namespace Shuggy
             if (angle >= System.Math.PI / 4 && first)
             {
                 first = false;
+                this.laststate = State.FlipMap;
                 return State.FlipMap;
             }
 
