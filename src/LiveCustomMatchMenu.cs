@@ -153,7 +153,7 @@ namespace Shuggy
 			}
 
 			// If the back button is pressed, we go a step backwards.
-			if (Input.GameKeyUp(0, Input.GameKey.Back, true))
+			if (Input.GameKeyUp(player, Input.GameKey.Back, true))
 			{
 				bool retval = true;
 				// A search in progress has to be cancelled first; if that fails, the menu stays
@@ -169,7 +169,7 @@ namespace Shuggy
 			}
 
 			// If the button is pressed, retry to find games. But only if we were NOT still searching.
-			if (state != State.Searching && Input.GameKeyUp(0, Input.GameKey.XButton, true))
+			if (state != State.Searching && Input.GameKeyUp(player, Input.GameKey.XButton, true))
 			{
 				SignedInGamer tryLive = ProfileSignInCheck.GetMySignedInToLiveGamer(ProfileSignInCheck.XBLAGamer1);
 				if (tryLive == null)
@@ -213,7 +213,7 @@ namespace Shuggy
 						selected = last;
 				}
 
-				if (Input.GameKeyUp(0, Input.GameKey.MenuSelect, true))
+				if (Input.GameKeyUp(player, Input.GameKey.MenuSelect, true))
 				{
 					// selected is the slot index in the list filled by ListAvailableSessions, so
 					// the join uses the session behind that row.

@@ -38,9 +38,8 @@ namespace Shuggy
 
 		public override GameScene.Result Update()
 		{
-			// Quit is read from index 0 while Back uses the scene's player, so any control on
-			// index 0 can confirm quitting.
-			if(Input.GameKeyUp(0, Input.GameKey.MenuSelect))
+			// Quit and Back are both read from the scene's player.
+			if(Input.GameKeyUp(player, Input.GameKey.MenuSelect))
 			{
 				return new GameScene.Result(GameScene.Result.Value.Quit);
 			}
