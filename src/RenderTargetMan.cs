@@ -24,6 +24,8 @@ namespace Shuggy
         {
             for (int count = 0; count < NUM_TARGETS; count++)
             {
+                if (rendertargets[count] != null)
+                    rendertargets[count].Dispose();
                 rendertargets[count] = new RenderTarget2D
                     (Global.graphics.GraphicsDevice, Global.graphics.GraphicsDevice.Viewport.Width, Global.graphics.GraphicsDevice.Viewport.Height,
                     false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
