@@ -119,7 +119,7 @@ namespace Shuggy
       if (base.Rotate(rotate, start))
       {
         // We need to rotate the whole path.
-        if (IsEmpty() == false)
+        if (path != null && IsEmpty() == false)
         {
           path.Rotate(rotate);
           this.pos = path[pathpos]-Size/2;
