@@ -493,13 +493,13 @@ namespace Shuggy {
                     string split;
                     Vector2 size;
 
-                    // Tries 1, 2, 3 and so on equal-width lines until the widest fits. A single
-                    // word wider than maxwidth can keep this looping.
+                    // Tries 1, 2, 3 and so on equal-width lines until the widest fits, or until
+                    // no further split is possible.
                     do {
                         splits++;
                         split = LineSplit(lines[i], splits);
                         size = Global.gamefont.MeasureString(split);
-                    } while (size.X > maxwidth);
+                    } while (size.X > maxwidth && split.Split('\n').Length == splits);
 
                     lines[i] = split;
                 } else {
@@ -677,8 +677,10 @@ namespace Shuggy {
             }
 
             // If one side was never found, its trims stay 0 and 1000, a difference of 1000, so the
-            // other side is normally chosen. If neither was found, the index is -1 and Substring
-            // throws.
+            // other side is normally chosen. If neither was found, the line is returned unsplit.
+            if (leftindex == -1 && rightindex == -1) {
+                return line;
+            }
             if (Math.Abs(lefttrim - leftresttrim) < Math.Abs(righttrim - rightresttrim)) {
                 chopped = line.Substring(0, leftindex);
                 rest = line.Substring(leftindex + 1);
