@@ -130,7 +130,7 @@ namespace Shuggy
                 pass.Apply();
 
                 Global.graphics.GraphicsDevice.SetVertexBuffer(pointbuf);
-                Global.graphics.GraphicsDevice.DrawPrimitives(PrimitiveType.LineList, 0, BITCOUNT);
+                Global.graphics.GraphicsDevice.DrawPrimitives(PrimitiveType.LineList, 0, BITCOUNT / 2);
                 Global.graphics.GraphicsDevice.SetVertexBuffer(null);
             }
         }
