@@ -304,11 +304,11 @@ namespace Shuggy
 				}
 				// Each side gets about one critter per 8 rows of map height, plus 0 or 1 at
 				// random. Critters are confined to a strip 2 wide starting at offset.
-				int num = this.map.MapHeight / 8 + Global.rnd.Next(2);
-				for (int j = 0; j < num; j++)
+				int critters = this.map.MapHeight / 8 + Global.rnd.Next(2);
+				for (int j = 0; j < critters; j++)
 				{
-					float x = (float)((double)offset + 2.0 * Global.rnd.NextDouble());
-					float y = (float)((double)this.map.MapHeight * Global.rnd.NextDouble());
+					float x = (float)(offset + 2.0 * Global.rnd.NextDouble());
+					float y = (float)(this.map.MapHeight * Global.rnd.NextDouble());
 					this.objects.Add(new Critter(new Vector2(x, y), offset, offset + 2, this.levdata));
 				}
 			}
@@ -397,8 +397,8 @@ namespace Shuggy
 
 		private void CreateObjects(LevelReader reader, bool reload)
 		{
-			int num = (int)reader.ReadUInt16();
-			for (int j = 0; j < num; j++)
+			int count = reader.ReadUInt16();
+			for (int j = 0; j < count; j++)
 			{
 				Level.ObjectId type = (Level.ObjectId)reader.ReadUInt16();
 				switch (type)

@@ -57,9 +57,9 @@ namespace Shuggy
 			// together with the map's objects.
 			for (int j = 1; j < 5; j++)
 			{
-				BigMapDoor bigMapDoor2 = new BigMapDoor(GameScene.savegame0, GameScene.savegame1, j, levdata);
-				bigMapDoor2.Quest = quest;
-				objects.Add(bigMapDoor2);
+				BigMapDoor cutaway = new BigMapDoor(GameScene.savegame0, GameScene.savegame1, j, levdata);
+				cutaway.Quest = quest;
+				objects.Add(cutaway);
 			}
 			for (int k = 0; k < objects.Count; k++)
 			{
@@ -67,18 +67,18 @@ namespace Shuggy
 			}
 
 			(players[0] as Player).PlayerImage = Global.playchars[0];
-            int num;
+            int keys;
             if (quest)
             {
                 // Quest mode counts only save 0's completions; otherwise the count combines both
                 // saves.
-                num = GameScene.savegame0.NumComplete();
+                keys = GameScene.savegame0.NumComplete();
             }
             else
             {
-				num = GameScene.savegame0.NumComplete(GameScene.savegame1);
+				keys = GameScene.savegame0.NumComplete(GameScene.savegame1);
 			}
-			counter = new KeyCounter(KEY_COUNT_POS, (map as Map_Regular).GfxSet, num, levdata);
+			counter = new KeyCounter(KEY_COUNT_POS, (map as Map_Regular).GfxSet, keys, levdata);
 		}
 
 		public static List<int> GetChallengeLevels()
@@ -99,30 +99,30 @@ namespace Shuggy
 
 		protected static LevelInfo[] LoadInfo(string basename, int levelcount, string label = "")
 		{
-			LevelInfo[] array = new LevelInfo[levelcount];
+			LevelInfo[] infos = new LevelInfo[levelcount];
 			for (int i = 0; i < levelcount; i++)
 			{
 				string levelstr = basename + i.ToString("0000") + ".map";
-				array[i] = LoadInfoFile(label, i, levelstr);
+				infos[i] = LoadInfoFile(label, i, levelstr);
 			}
-			return array;
+			return infos;
 		}
 		
 		private static LevelInfo LoadInfoFile(string label, int level, string levelstr)
 		{
-			LevelReader level2 = LevelStore.GetLevel(levelstr);
+			LevelReader reader = LevelStore.GetLevel(levelstr);
 			// Skips the file's leading 16-bit value. Files whose first chunk is not Info give a
 			// null entry.
-			level2.ReadUInt16();
-			Level.FileChunks fileChunks = (Level.FileChunks)level2.ReadUInt16();
+			reader.ReadUInt16();
+			Level.FileChunks fileChunks = (Level.FileChunks)reader.ReadUInt16();
             if (fileChunks != Level.FileChunks.Info)
             {
-				level2.Close();
+				reader.Close();
 				return null;
 			}
-			LevelInfo levelInfo = new LevelInfo(level2, label, level, false);
-			levelInfo.besttime = new TimeSpan?(default(TimeSpan));
-			level2.Close();
+			LevelInfo levelInfo = new LevelInfo(reader, label, level, false);
+			levelInfo.besttime = TimeSpan.Zero;
+			reader.Close();
 			return levelInfo;
 		}
 
@@ -145,8 +145,8 @@ namespace Shuggy
 
 		protected override Level.UpdateAction UpdateInternal()
 		{
-			bool flag = true;
-			bool flag2 = true;
+			bool offdoor = true;
+			bool offbigdoor = true;
             for (int i = 0; i < objects.Count; i++)
             {
 				MapDoor mapDoor = objects[i] as MapDoor;
@@ -154,17 +154,17 @@ namespace Shuggy
                 // plate and highlight are cleared only then.
                 if (mapDoor != null && mapDoor.Hit(players[0] as Player))
                 {
-					flag = false;
+					offdoor = false;
 					HitDoor(mapDoor);
 				}
 				BigMapDoor bigMapDoor = objects[i] as BigMapDoor;
                 if (bigMapDoor != null && bigMapDoor.Hit(players[0] as Player))
                 {
-					flag2 = false;
+					offbigdoor = false;
 					HitBigDoor(bigMapDoor);
 				}
 			}
-            if (flag)
+            if (offdoor)
             {
                 if (activedoor != null)
                 {
@@ -183,7 +183,7 @@ namespace Shuggy
 					}
 				}
 			}
-            if (flag2 && activebigdoor != null)
+            if (offbigdoor && activebigdoor != null)
             {
 				activebigdoor.Highlight = false;
 				activebigdoor = null;
@@ -192,7 +192,7 @@ namespace Shuggy
             // door.
             if (activeinfo != null && activeinfo.Update())
 			{
-                if (flag)
+                if (offdoor)
                 {
 					activeinfo = null;
 				}
@@ -270,7 +270,7 @@ namespace Shuggy
 			}
 			// The plate is reinitialised only when the door's level changes, which avoids
 			// restarting it while the player stands on the same door.
-			bool flag = activeinfo == levelsinfo[door.Level];
+			bool sameinfo = activeinfo == levelsinfo[door.Level];
 			activeinfo = levelsinfo[door.Level];
 			activedoor = door;
 			activedoor.Highlight = true;
@@ -280,14 +280,14 @@ namespace Shuggy
 
             if (below)
             {
-                if (!flag)
+                if (!sameinfo)
                 {
 					activeinfo.Init(true);
 				}
 				activeinfo.SetTargetPos(Global.screenHeight, LevelInfo.PlateOrigin.Bottom);
                 return;
             }
-            if (!flag)
+            if (!sameinfo)
             {
 				activeinfo.Init(false);
 			}

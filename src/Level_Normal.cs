@@ -69,16 +69,16 @@ namespace Shuggy
 
 			if ((init_flags & RegFlags.Demo) != 0)
 			{
-				int num = 0;
+				int take = 0;
 				// Level 45 picks one of four recordings at random (0 to 3); every other demo level
 				// always plays recording 0.
 				if (init_level == 45)
 				{
-					num = Global.rnd.Next(4);
+					take = Global.rnd.Next(4);
 				}
 				// Recording names use three digits, unlike map names: level 7, take 2 gives
 				// "recordings\demo_007_2".
-				players[0].PlayBack = @"recordings\demo_" + init_level.ToString("000") + "_" + num.ToString("0");
+				players[0].PlayBack = @"recordings\demo_" + init_level.ToString("000") + "_" + take.ToString("0");
 				// Parks the info plate 400 pixels below the screen so it stays hidden while the
 				// demo plays.
 				this.info.SetTargetPos(Global.screenHeight + 400f, LevelInfo.PlateOrigin.Bottom);
@@ -157,16 +157,16 @@ namespace Shuggy
 
             if (level == 26)
             {
-                Set3Boss_Cross[] array = new Set3Boss_Cross[3];
-				array[0] = new Set3Boss_Cross(new Vector2(12, 28), levdata);
-				array[1] = new Set3Boss_Cross(new Vector2(24, 5), levdata);
-				array[2] = new Set3Boss_Cross(new Vector2(38, 36), levdata);
+                Set3Boss_Cross[] crosses = new Set3Boss_Cross[3];
+				crosses[0] = new Set3Boss_Cross(new Vector2(12, 28), levdata);
+				crosses[1] = new Set3Boss_Cross(new Vector2(24, 5), levdata);
+				crosses[2] = new Set3Boss_Cross(new Vector2(38, 36), levdata);
 
                 for (int i = 0; i < 3; i++)
                 {
-					objects.Add(array[i]);
+					objects.Add(crosses[i]);
                 }
-				graveyard_boss = new Set3Boss_Digger(players[0], array, levdata);
+				graveyard_boss = new Set3Boss_Digger(players[0], crosses, levdata);
 				objects.Add(graveyard_boss);
 
                 // Runs after the crosses are created, so every zombie in the map shares the same
@@ -176,7 +176,7 @@ namespace Shuggy
                     Zombie zombie = gameobject as Zombie;
                     if (zombie != null)
                     {
-						zombie.Crosses = array;
+						zombie.Crosses = crosses;
 					}
                 }
 			}
@@ -280,11 +280,11 @@ namespace Shuggy
                 {
                     for (int k = 0; k < 3; k++)
                     {
-						float num = (float)(23 + k * 6);
-						float num2 = num + 6f;
-						float num3 = (float)(3 + j * 6);
-						float num4 = num3 + 6f;
-						MapRotator maprotator4 = new MapRotator(MapRotator.Type.Activated, num, num3, num2, num4, true, 0, levdata);
+						float left = 23 + k * 6;
+						float right = left + 6f;
+						float top = 3 + j * 6;
+						float bottom = top + 6f;
+						MapRotator maprotator4 = new MapRotator(MapRotator.Type.Activated, left, top, right, bottom, true, 0, levdata);
 						objects.Add(maprotator4);
 						Switch switch2 = (objects[gameObjects.idmap[3 + k * 3 + j]] as Switch);
 						switch2.SetActivated(maprotator4);
@@ -408,54 +408,54 @@ namespace Shuggy
 
 			// Holding ShowTutorial forces the tutorial to show. Otherwise each one is only
 			// launched in its automatic form.
-			bool flag = Input.GameKeyDown(0, Input.GameKey.ShowTutorial, true);
+			bool forced = Input.GameKeyDown(0, Input.GameKey.ShowTutorial, true);
             if ((info.flags & LevelInfo.Flags.PowerJump) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.Zombie, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.Zombie, forced, !forced);
             }
             if (info.image == LevelInfo.Image.Shmoo)
             {
-				LaunchTutorial(SaveGame.Tutorial.Shmoo, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.Shmoo, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.Teleport) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.Teleport, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.Teleport, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.Rotate) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.Rotate, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.Rotate, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.CycleShug) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.Multiple, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.Multiple, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.SuperJump) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.FloatJump, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.FloatJump, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.MegaJump) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.MegaJump, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.MegaJump, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.Swinging) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.MagicRope, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.MagicRope, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.FlickBlock) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.PushBlocks, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.PushBlocks, forced, !forced);
             }
             if (info.image == LevelInfo.Image.Scaling)
             {
-				LaunchTutorial(SaveGame.Tutorial.Scaling, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.Scaling, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.Pickup) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.PickUp, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.PickUp, forced, !forced);
             }
             if ((info.flags & LevelInfo.Flags.TimeSlip) != 0)
             {
-				LaunchTutorial(SaveGame.Tutorial.TimeSlip, flag, !flag);
+				LaunchTutorial(SaveGame.Tutorial.TimeSlip, forced, !forced);
 			}
 		}
 

@@ -88,19 +88,19 @@ namespace Shuggy
         {
             // Frame 2 of a CTPipe or BRPipe has two mouths, so it gets two independent streams;
             // every other setting gets one.
-            int num = 1;
+            int streams = 1;
             if (graphic == Graphic.CTPipe && frame == 2)
-                num = 2;
+                streams = 2;
             if (graphic == Graphic.BRPipe && frame == 2)
-                num = 2;
+                streams = 2;
 
-            outlets = new OutletInfo[num];
+            outlets = new OutletInfo[streams];
 
             // AlwaysOff outlets keep their array entries with no particles and on left false.
             if (freq == Frequency.AlwaysOff)
                 return;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < streams; i++)
                 outlets[i].on = true;
 
             if (graphic == Graphic.Pipe)
@@ -145,18 +145,18 @@ namespace Shuggy
         private Particles CreateParticles(GameObjects objects, bool pipe, Vector2 partpos)
         {
             SpriteSheetStrip sheet;
-            int num;
+            int texcount;
             if (pipe)
             {
                 sheet = GfxMain.Effects.steam;
-                num = 6;
+                texcount = 6;
             }
             else
             {
                 sheet = new SpriteSheetStrip(GfxMain.Effects.greenblobs[0]);
-                num = 1;
+                texcount = 1;
             }
-            Particles p = new Particles(partpos, sheet, num, levdata);
+            Particles p = new Particles(partpos, sheet, texcount, levdata);
             if (type == Type.Updraft)
             {
                 p.Pops = false;

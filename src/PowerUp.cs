@@ -181,7 +181,7 @@ namespace Shuggy
 
             if (MultiplayerService.liveMultiPlayer == true)
             {
-                MultiplayerMessages.SendGameObjectPosition((GameObject)this, 15);
+                MultiplayerMessages.SendGameObjectPosition(this, 15);
             }
 
             return base.Update(map, objects);

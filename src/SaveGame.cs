@@ -222,20 +222,18 @@ namespace Shuggy
         /// </summary>
         public int NumComplete()
         {
-            int num = MAX_QUEST_LEVELS;
             int cnt = 0;
 
-            for (int a = 0; a < num; a++)
+            for (int a = 0; a < MAX_QUEST_LEVELS; a++)
                 if (playedlevs[a]) cnt++;
 
             return cnt;
         }
 
         public int NumComplete(SaveGame othersave) {
-            int num = MAX_COOP_LEVELS;
             int cnt = 0;
 
-            for (int a = 0; a < num; a++)
+            for (int a = 0; a < MAX_COOP_LEVELS; a++)
                 if (playedcoop[a]) cnt++;
 
             return cnt;

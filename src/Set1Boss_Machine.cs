@@ -244,8 +244,8 @@ namespace Shuggy
 			ShugTex tex=texstrip[0];
 			// The origin moves up and down by 4 pixels with sin(angle), so the body bobs without
 			// pos changing.
-			float lol=(float)( tex.Height+4.0*Math.Sin( (double)angle ) );
-			origin=new Vector2( texstrip[0].Width/2, lol );
+			float originy=(float)( tex.Height+4.0*Math.Sin( angle ) );
+			origin=new Vector2( texstrip[0].Width/2, originy );
 
 			smokes[0].Draw( map );
 			Draw( render, map, colour, Vector2.One, 0f );

@@ -32,16 +32,16 @@ namespace Shuggy
 
 			// Three rows: 0 sound, 1 music, 2 fullscreen. Up from 0 wraps to 2 and Down from 2
 			// wraps to 0.
-			int num = 3;
+			int rows = 3;
 			if(dir == Direction.Up)
 			{
-				if(selected == 0) selected = num;
+				if(selected == 0) selected = rows;
 				selected--;
 			}
 			if(dir == Direction.Down)
 			{
 				selected++;
-				if(selected == num) selected = 0;
+				if(selected == rows) selected = 0;
 			}
 
 			// Left and Right are read with a separate call taking an extra false argument, so they
