@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace ContentGen
 {
-    // Writes every placeholder content file the game loads (see shared CONTENT.md) into args[0].
+    // Writes every placeholder content file the game loads into args[0].
     // Images are one flat colour each; sizes follow 32 px = one tile. "name00-06:WxH" stands for
     // name00 ... name06, each WxH.
     class Program
