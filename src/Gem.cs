@@ -55,11 +55,7 @@ namespace Shuggy
 				}
 				else
 				{
-					frame = 0;
-					collectTime = int.MaxValue;
-					vector = Vector2.Zero;
-					pos = startpos;
-					ab &= ~Flags.EarlyRemove; // No longer removed
+					Relaunch();
 					if (MultiplayerService.liveMultiPlayer)
 					{
 						// On relaunch the gem is hidden for 18 frames and its launch is broadcast
@@ -74,6 +70,18 @@ namespace Shuggy
 
 
 
+		}
+
+		/// <summary>
+		/// Puts the gem back at startpos, uncollected, without telling other players.
+		/// </summary>
+		private void Relaunch()
+		{
+			frame = 0;
+			collectTime = int.MaxValue;
+			vector = Vector2.Zero;
+			pos = startpos;
+			ab &= ~Flags.EarlyRemove; // No longer removed
 		}
 
 		public bool CollectedAtSomePoint
@@ -315,11 +323,7 @@ namespace Shuggy
 					break;
 				case MultiplayerMessages.PacketTypes.LaunchGem:
 					startpos = incomingMessage.position;
-					frame = 0;
-					collectTime = int.MaxValue;
-					vector = Vector2.Zero;
-					pos = startpos;
-					ab &= ~Flags.EarlyRemove; // No longer removed
+					Relaunch();
 					UpdateMultiPlayerTicker = 60 * 4;
 					delayMultiPlayerShow = incomingMessage.timeDelay;
 					break;
