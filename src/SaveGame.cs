@@ -373,7 +373,7 @@ namespace Shuggy
         }
 
         /// <summary>
-        /// Write errors are swallowed; the caller gets no sign the file was not written.
+        /// A write error is thrown on to the caller, as the file may be missing or cut short.
         /// FileMode.Create truncates an existing file first.
         /// </summary>
         public void Save(StorageContainer container, string filename) {
@@ -389,17 +389,14 @@ namespace Shuggy
 
                 this.WriteSave(writer);
             }
-            catch (Exception)
-            {
-            }
             finally
             {
                 if (writer != null)
                     writer.Close();
                 if (stream != null)
                     stream.Close();
+                mutex.ReleaseMutex();
             }
-            mutex.ReleaseMutex();
         }
 
         /// <summary>

@@ -107,6 +107,11 @@ namespace Shuggy.Tests
 
                 ScriptScene.DeleteNow(0);
                 Assert.Equal(SaveGame.LoadError.Failed, ScriptScene.LoadNow(0));
+
+                // A save that can't be written (a folder stands in its file's place) fails aloud.
+                Directory.CreateDirectory(System.IO.Path.Combine(fixture.SaveDir, "Save0", "savegame.dat"));
+                Assert.ThrowsAny<Exception>(() => ScriptScene.SaveNow(0));
+                ScriptScene.DeleteNow(0);
             }
             finally
             {
