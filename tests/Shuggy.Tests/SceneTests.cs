@@ -96,7 +96,8 @@ namespace Shuggy.Tests
                 save.MarkTutDone(SaveGame.Tutorial.Zombie);
                 GameScene.savegame0 = save;
                 ScriptScene.SaveNow(0);
-                Assert.True(File.Exists(System.IO.Path.Combine(fixture.SaveDir, "Save0", "savegame.dat")));
+                string file = System.IO.Path.Combine(fixture.SaveDir, "Save0", "savegame.dat");
+                Assert.True(File.Exists(file));
 
                 GameScene.savegame0 = new SaveGame();
                 Assert.Equal(SaveGame.LoadError.OK, ScriptScene.LoadNow(0));
@@ -109,7 +110,7 @@ namespace Shuggy.Tests
                 Assert.Equal(SaveGame.LoadError.Failed, ScriptScene.LoadNow(0));
 
                 // A save that can't be written (a folder stands in its file's place) fails aloud.
-                Directory.CreateDirectory(System.IO.Path.Combine(fixture.SaveDir, "Save0", "savegame.dat"));
+                Directory.CreateDirectory(file);
                 Assert.ThrowsAny<Exception>(() => ScriptScene.SaveNow(0));
                 ScriptScene.DeleteNow(0);
             }
